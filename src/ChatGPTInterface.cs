@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using UnityEngine;
+using Mirror;
+using System.Net.Http;
+using OpenAI.GPT3.ObjectModels;
+using OpenAI.GPT3.ObjectModels.RequestModels;
+using OpenAI.GPT3.ObjectModels.SharedModels;
+using OpenAI.GPT3.Managers;
+using OpenAI.GPT3;
+using OpenAI.GPT3.Interfaces;
+using System.Linq;
+
+public class ChatGPTInterface {
+  public static OpenAIService GetService() {
+    return new OpenAIService(new OpenAiOptions() {
+      ApiKey = "YOUR_OPENAI_API_KEY"
+    });
+  }
+
+  public static async Task<string> GetCompletion(string s) {
+    Debug.Log("Beginning Completion");
+    IChatCompletionService chatService = GetService().ChatCompletion;
+    var completionResult = await chatService.CreateCompletion(new ChatCompletionCreateRequest() {
+      Messages = new List<ChatMessage>()
+      {
+          ChatMessage.FromSystem("You are a helpful assistant."),
+          ChatMessage.FromUser(s)
+      },
+      Model = Models.ChatGpt3_5Turbo,
+      MaxTokens = 1000
+    });
+    if (completionResult.Successful) {
+      Debug.Log("Received response: " + completionResult.Choices.First().Message.Content);
+      return completionResult.Choices.First().Message.Content;
+    }
+    else {
+      return "Not completed";
+    }
+  }
+
+}
