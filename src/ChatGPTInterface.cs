@@ -3,17 +3,17 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Mirror;
 using System.Net.Http;
-using OpenAI.GPT3.ObjectModels;
-using OpenAI.GPT3.ObjectModels.RequestModels;
-using OpenAI.GPT3.ObjectModels.SharedModels;
-using OpenAI.GPT3.Managers;
-using OpenAI.GPT3;
-using OpenAI.GPT3.Interfaces;
+using Betalgo.Ranul.OpenAI.ObjectModels;
+using Betalgo.Ranul.OpenAI.ObjectModels.RequestModels;
+using Betalgo.Ranul.OpenAI.ObjectModels.SharedModels;
+using Betalgo.Ranul.OpenAI.Managers;
+using Betalgo.Ranul.OpenAI;
+using Betalgo.Ranul.OpenAI.Interfaces;
 using System.Linq;
 
 public class ChatGPTInterface {
   public static OpenAIService GetService() {
-    return new OpenAIService(new OpenAiOptions() {
+    return new OpenAIService(new OpenAIOptions() {
       ApiKey = "YOUR_OPENAI_API_KEY"
     });
   }

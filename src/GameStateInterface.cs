@@ -4,8 +4,8 @@ using UnityEngine;
 using Mirror;
 using Debug = UnityEngine.Debug;
 using System;
-using OpenAI.GPT3.ObjectModels.RequestModels;
-using OpenAI.GPT3.ObjectModels.ResponseModels;
+using Betalgo.Ranul.OpenAI.ObjectModels.RequestModels;
+using Betalgo.Ranul.OpenAI.ObjectModels.ResponseModels;
 
 public class GameStateInterface : NetworkBehaviour {
   public static GameStateInterface instance;
