@@ -30,4 +30,27 @@ public class ChatTests {
     Assert.StartsWith("[Ann] Global Room (Ann, Bob)", example.Show("Ann"));
     Assert.StartsWith("[Bob] Global Room (Ann, Bob)", example.Show("Bob"));
   }
+
+  [Fact]
+  public void BreakoutSplitsParticipantsIntoRoomsUntilItEnds() {
+    Example example = new Example("Ann:moderator", "Bob", "Cid");
+    example.Enter("Ann: /breakout 2");
+    example.Enter("Bob: in one");
+    example.Enter("Ann: /all hello rooms");
+    Assert.Equal("[Ann] Global Room (Ann)\n  <b>Ann:</b> hello rooms\n", example.Show("Ann"));
+    Assert.Equal("[Bob] Room 1 (Bob)\n  <b>System:</b> Welcome to Chat Room 1\n  <b>Bob:</b> in one\n  <b>Ann:</b> hello rooms\n", example.Show("Bob"));
+    Assert.Equal("[Cid] Room 2 (Cid)\n  <b>System:</b> Welcome to Chat Room 2\n  <b>Ann:</b> hello rooms\n", example.Show("Cid"));
+    example.Enter("Ann: /endbreakout");
+    example.Enter("Ann: /rooms");
+    Assert.Contains("ROOMS LIST\n -Room 0: 3 users, 1 messages\n", example.Show("Ann"));
+    Assert.Equal("[Cid] Global Room (Ann, Bob, Cid)\n  <b>Ann:</b> hello rooms\n", example.Show("Cid"));
+  }
+
+  [Fact]
+  public void NoRoomsOrAParticipantsCommandMoveNobody() {
+    Example example = new Example("Ann:moderator", "Bob");
+    example.Enter("Ann: /breakout 0");
+    example.Enter("Bob: /breakout 2");
+    Assert.Equal("[Bob] Global Room (Ann, Bob)\n  <b>Bob:</b> /breakout 2\n", example.Show("Bob"));
+  }
 }
