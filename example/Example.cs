@@ -100,9 +100,9 @@ public class Example {
     Settle();
   }
 
-  // Runs frames until nothing is pending.
+  // Runs frames until three in a row had nothing pending.
   public static void Settle() {
-    for (int frame = 0; frame < 3 || PlayerLoop.busy; frame++) {
+    for (int idle = 0; idle < 3; idle = PlayerLoop.busy ? 0 : idle + 1) {
       PlayerLoop.RunFrame();
       Thread.Sleep(1);
     }
