@@ -13,9 +13,14 @@ using System.Linq;
 
 public class ChatGPTInterface {
   public static OpenAIService GetService() {
-    return new OpenAIService(new OpenAIOptions() {
+    OpenAIOptions options = new OpenAIOptions() {
       ApiKey = "YOUR_OPENAI_API_KEY"
-    });
+    };
+    string baseDomain = System.Environment.GetEnvironmentVariable("OPENAI_BASE_DOMAIN"); //e.g. a stand-in of the API
+    if (baseDomain != null) {
+      options.BaseDomain = baseDomain;
+    }
+    return new OpenAIService(options);
   }
 
   public static async Task<string> GetCompletion(string s) {

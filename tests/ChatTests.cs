@@ -1,3 +1,6 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -52,5 +55,29 @@ public class ChatTests {
     example.Enter("Ann: /breakout 0");
     example.Enter("Bob: /breakout 2");
     Assert.Equal("[Bob] Global Room (Ann, Bob)\n  <b>Bob:</b> /breakout 2\n", example.Show("Bob"));
+  }
+
+  [Fact]
+  public void ChatGPTCarriesEachRoomsTalkToTheNextAndSummarisesARoom() {
+    TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+    probe.Start();
+    int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+    probe.Stop();
+    using HttpListener server = OpenAIStandIn.Start(port);
+    Environment.SetEnvironmentVariable("OPENAI_BASE_DOMAIN", $"http://127.0.0.1:{port}");
+    Example example = new Example("Ann:moderator", "Bob", "Cid");
+    example.Enter("Ann: /breakout 2");
+    example.Enter("Bob: I liked the ending");
+    example.Enter("Cid: too long");
+    example.Enter("Ann: /propagate");
+    Assert.EndsWith("<b>ChatGPT 3.5:</b> Lines: 2. Last line: Lines: 2. Last line: Bob: I liked the ending\n", example.Show("Cid"));
+    Assert.EndsWith("<b>ChatGPT 3.5:</b> Lines: 2. Last line: Lines: 2. Last line: Cid: too long\n", example.Show("Bob"));
+    example.Enter("Ann: /endbreakout");
+    example.Enter("Ann: /summarize 1");
+    example.Enter("Ann: /test");
+    string question = "The Los Angeles Dodgers won the World Series in 2020. Where was it played?";
+    string shown = $"  <b>ChatGPT 3.5:</b> Lines: 2. Last line: Bob: I liked the ending\n  <b>System:</b> {question}\n  <b>ChatGPT 3.5:</b> Lines: 1. Last line: {question}\n";
+    Assert.Equal("[Bob] Global Room (Ann, Bob, Cid)\n" + shown, example.Show("Bob"));
+    Assert.EndsWith("conflicting views: \nBob: I liked the ending\n\n" + shown, example.Show("Ann"));
   }
 }
