@@ -44,8 +44,9 @@ public class ChatTests {
     Assert.Equal("[Bob] Room 1 (Bob)\n  <b>System:</b> Welcome to Chat Room 1\n  <b>Bob:</b> in one\n  <b>Ann:</b> hello rooms\n", example.Show("Bob"));
     Assert.Equal("[Cid] Room 2 (Cid)\n  <b>System:</b> Welcome to Chat Room 2\n  <b>Ann:</b> hello rooms\n", example.Show("Cid"));
     example.Enter("Ann: /endbreakout");
+    example.Enter("Ann: /addrooms 1");
     example.Enter("Ann: /rooms");
-    Assert.Contains("ROOMS LIST\n -Room 0: 3 users, 1 messages\n", example.Show("Ann"));
+    Assert.Contains("ROOMS LIST\n -Room 0: 3 users, 1 messages\n -Room 1: 0 users, 3 messages\n", example.Show("Ann"));
     Assert.Equal("[Cid] Global Room (Ann, Bob, Cid)\n  <b>Ann:</b> hello rooms\n", example.Show("Cid"));
   }
 
