@@ -46,7 +46,7 @@ namespace UnityEngine {
     }
 
     public static T[] FindObjectsOfType<T>() {
-      return GameObject.roots.ToList().SelectMany(o => o.Active()).SelectMany(o => o.components).OfType<T>().ToArray();
+      return GameObject.scene.SelectMany(o => o.components).OfType<T>().ToArray();
     }
   }
 
@@ -56,6 +56,8 @@ namespace UnityEngine {
     public string name;
     public bool activeSelf { get; private set; } = true;
     public Transform transform => (Transform)components[0];
+    // The active objects of the scene, in hierarchy order.
+    internal static IEnumerable<GameObject> scene => roots.ToList().SelectMany(o => o.Active());
 
     public GameObject(string name) {
       this.name = name;
@@ -64,7 +66,7 @@ namespace UnityEngine {
     }
 
     public static GameObject Find(string name) {
-      return roots.ToList().SelectMany(o => o.Active()).FirstOrDefault(o => o.name == name);
+      return scene.FirstOrDefault(o => o.name == name);
     }
 
     internal IEnumerable<GameObject> Active() {
