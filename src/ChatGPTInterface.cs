@@ -25,7 +25,8 @@ public class ChatGPTInterface {
 
   public static async Task<string> GetCompletion(string s) {
     Debug.Log("Beginning Completion");
-    IChatCompletionService chatService = GetService().ChatCompletion;
+    using OpenAIService service = GetService();
+    IChatCompletionService chatService = service.ChatCompletion;
     var completionResult = await chatService.CreateCompletion(new ChatCompletionCreateRequest() {
       Messages = new List<ChatMessage>()
       {
@@ -40,7 +41,7 @@ public class ChatGPTInterface {
       return completionResult.Choices.First().Message.Content;
     }
     else {
-      return "Not completed";
+      throw new HttpRequestException($"Not completed: {completionResult.Error.Code} {completionResult.Error.Message}");
     }
   }
 

@@ -189,9 +189,10 @@ public class GameStateInterface : NetworkBehaviour {
 
   public async void Propagate() {
     Debug.Log("Propagating summaries from each room to the next:");
-    foreach (int i in rooms) {
+    List<int> roundRooms = rooms.ToList();
+    foreach (int i in roundRooms) {
       if (i != 0) {
-        int receiverRoom = (i % rooms.Max()) + 1;
+        int receiverRoom = (i % roundRooms.Max()) + 1;
         string history = GetChatRoomHistory(i, 50);
         string input = "This is a block of chat dialog in which a moderator labeled (mod) asks a question to a group of participants. Please summarize the main points raised in the dialog. Also, please identify the response that had the greatest level of support among chat participants. And finally, identify which participants supported that point and which participants expressed conflicting views: \n";
         input += history;
